@@ -277,6 +277,8 @@ namespace MobileInventurSymbol
 		{
 			_Reader = new Symbol.Barcode.Reader();
 			_Reader.Actions.Enable();
+			// Set the notification event handler once; every read completes through it.
+			_Reader.ReadNotify += new EventHandler(MyReader_ReadNotify);
 			_ReaderData = new ReaderData(ReaderDataTypes.Text, ReaderDataLengths.MaximumLabel);
 			if (_Reader != null)
 			{
@@ -292,8 +294,6 @@ namespace MobileInventurSymbol
 				// or the timeout is reached.
 				try
 				{
-					// Set the notification event handler.
-					_Reader.ReadNotify += new EventHandler(MyReader_ReadNotify);
 					// Submit the asynchronous read...
 					_Reader.Actions.Read(_ReaderData);
 				}
