@@ -74,8 +74,8 @@ namespace MobileInventurSymbol
 
 		private void formMaster_Load(object sender, System.EventArgs e)
 		{
-			// Inventur.sdf lies beside the program.
-			string sPfad = Path.GetDirectoryName(typeof(formMaster).Assembly.Location);
+			// Inventur.sdf lies beside the program (CodeBase: its own folder, even when shadow-copied).
+			string sPfad = Path.GetDirectoryName(new Uri(typeof(formMaster).Assembly.CodeBase).LocalPath);
 			try
 			{
 				_conn = new SqlCeConnection("Data Source=" + Path.Combine(sPfad, "Inventur.sdf"));
