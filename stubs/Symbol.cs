@@ -111,7 +111,10 @@ namespace Symbol.Barcode
 			_Pending.Text = sLabel;
 			_Pending.Result = Results.SUCCESS;
 			_Done = _Pending;
-			if (ReadNotify != null) ReadNotify(this, EventArgs.Empty);
+			// As on the device, an error in the handler reaches the message loop (BeginInvoke alone
+			// would keep it).
+			try { if (ReadNotify != null) ReadNotify(this, EventArgs.Empty); }
+			catch (Exception ex) { Application.OnThreadException(ex); }
 		}
 
 		public ReaderData GetNextReaderData()
