@@ -10,7 +10,7 @@ INSERT INTO Lager VALUES ('01', 'Zentrallager'), ('02', 'Filiale');
 INSERT INTO Artikel VALUES
 	(1001, '01', 'Mineralwasser 6x1l', '4000000000017', NULL, NULL, NULL, NULL, 10, 6, 1, 1),
 	(1001, '02', 'Mineralwasser 6x1l', '4000000000017', NULL, NULL, NULL, NULL, 10, 6, 1, 1),
-	(1002, '01', 'Kaffee 500g', '4000000000024', '4000000000031', NULL, NULL, NULL, 500, 12, 1, 1),
+	(1002, '01', 'Kaffee 500g', '4000000000024', '4000000000031', '0012345678905', NULL, NULL, 500, 12, 1, 1),
 	(2001, '02', 'Apfelsaft 12x0,7l', '4000000000048', NULL, NULL, NULL, NULL, 7, 12, 1, 1);
 INSERT INTO Inventur (LagerNr, ArtikelNr, KlEinheiten, Datum) VALUES
 	('01', 1001, 253, '2026-12-01 08:15:00'),

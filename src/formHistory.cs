@@ -125,9 +125,8 @@ namespace MobileInventurSymbol
 				sSQL = "SELECT i.LagerNr, i.ArtikelNr, a.Bezeichnung, SUM(i.KlEinheiten), a.Inhalt, a.EinhProGeb, a.FaktorEinheiten, a.FaktorOffene";
 			sSQL += " FROM Inventur i INNER JOIN Artikel a ON a.ArtikelNr = i.ArtikelNr AND a.LagerNr = i.LagerNr WHERE 1 = 1";
 			if (sLagerNr != String.Empty) sSQL += " AND i.LagerNr = @LagerNr";
-			// Up to five digits is an article number, longer an EAN, as in formHistorySelect.
-			if (lArtikelNr > 99999) sSQL += " AND @EAN IN (a.EAN_1, a.EAN_2, a.EAN_3, a.EAN_4, a.EAN_5)";
-			else if (lArtikelNr > 0) sSQL += " AND i.ArtikelNr = @ArtikelNr";
+			// formHistorySelect passes the article number it found, also for an EAN.
+			if (lArtikelNr > 0) sSQL += " AND i.ArtikelNr = @ArtikelNr";
 			if (iKomp == 2) sSQL += " GROUP BY i.LagerNr, i.ArtikelNr, a.Bezeichnung, a.Inhalt, a.EinhProGeb, a.FaktorEinheiten, a.FaktorOffene";
 			if (iSort == 1) sSQL += " ORDER BY i.Datum, i.ID";
 			if (iSort == 2) sSQL += " ORDER BY i.LagerNr, i.ArtikelNr";
@@ -138,7 +137,6 @@ namespace MobileInventurSymbol
 				cmd.CommandText = sSQL;
 				cmd.Parameters.Clear();
 				cmd.Parameters.AddWithValue("@LagerNr", sLagerNr);
-				cmd.Parameters.AddWithValue("@EAN", lArtikelNr.ToString());
 				cmd.Parameters.AddWithValue("@ArtikelNr", lArtikelNr);
 				_dr = cmd.ExecuteReader();
 				while (_dr.Read())

@@ -350,6 +350,8 @@ namespace MobileInventurSymbol
 		private void btnOK_Click(object sender, System.EventArgs e)
 		{
 			string sLagerNr = String.Empty;
+			// Stays 0 when all articles are selected.
+			long lArtikelNr = 0;
 			// Index 0 is the added "Alle Lager" entry, so only real stores reach here; the store
 			// number is the first two characters of the item text.
 			if (comboBoxLager.SelectedIndex > 0) sLagerNr = comboBoxLager.SelectedItem.ToString().Substring(0, 2);
@@ -392,7 +394,8 @@ namespace MobileInventurSymbol
 				{
 					cmd.CommandText = sSQL;
 					_dr = cmd.ExecuteReader();
-					// Only existence is checked; no row shows a message and keeps the form open.
+					// No row shows a message and keeps the form open; else the article number found is
+					// passed on, also for an EAN.
 					if (_dr.Read() == false) 
 					{
 						if (sLagerNr == String.Empty) MessageBox.Show("Artikel nicht vorhanden!"); 
@@ -400,6 +403,7 @@ namespace MobileInventurSymbol
 						_dr.Close();
 						return;
 					}
+					lArtikelNr = Convert.ToInt64(_dr[0]);
 					_dr.Close();
 				}
 				catch (SqlCeException se) 
@@ -412,12 +416,6 @@ namespace MobileInventurSymbol
 					MessageBox.Show(ex.Message);
 					return;
 				}
-			}
-			// Stays 0 when all articles are selected.
-			long lArtikelNr = 0;
-			if (rbArtNrEAN.Checked)
-			{
-				lArtikelNr = long.Parse(tbEingabe.Text);
 			}
 			// iKomp: 1 single entries, 2 compressed per article and store. iSort: 1 chronological,
 			// 2 store then article, 3 article then store.

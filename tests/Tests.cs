@@ -118,6 +118,9 @@ public class Tests
 	{
 		Start(OpenHistory,
 			() => Select(1, "4000000000031", "rbKompEinzeln", "rbSortChron"),
+			() => { Assert.Equal(new[] { "01 1002 Kaffee 500g 1 0 250 02.12.26 10:00" }, Rows()); Top().Close(); },
+			// Leading zeros stay part of the EAN.
+			() => Select(0, "0012345678905", "rbKompEinzeln", "rbSortChron"),
 			() => Assert.Equal(new[] { "01 1002 Kaffee 500g 1 0 250 02.12.26 10:00" }, Rows()));
 	}
 
